@@ -1,0 +1,7 @@
+namespace Spdk.Client.Interfaces
+{
+    public interface IBDev
+    {
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Spdk.Client.Models.Enums
+{
+    public enum ControllerType
+    {
+        RDMA,
+        PCIE
+    }
+}

@@ -1,0 +1,8 @@
+namespace Spdk.Client.Models.Enums
+{
+    public enum RaidLevel
+    {
+        Raid_0,
+        Concat
+    }
+}

@@ -1,0 +1,26 @@
+using HardwareManagement;
+using System.Threading.Tasks;
+
+namespace HardwareManagement
+{
+    internal class HardwareWinInfoProvider : IHardwareProvider
+    {
+        public MemoryInfo GetMemory()
+        {
+            return new MemoryInfo { Free = 929030144, Total = 8348450816, Used = 5309153280 };
+        }
+
+        public Task<ProcessorInfo> GetProcessorAsync()
+        {
+            return Task.FromResult(GetProcessor());
+        }
+
+        public ProcessorInfo GetProcessor()
+        {
+            var cpuMhz = 2600;
+            var cpuNumber = 1;
+
+            return new ProcessorInfo(cpuMhz, cpuNumber);
+        }
+    }
+}

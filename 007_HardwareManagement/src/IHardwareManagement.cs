@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace HardwareManagement
+{
+    public interface IHardwareManagement
+    {
+        HardwareInfo Hardware { get; }
+
+        Task RefreshAsync();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace HardwareManagement
+{
+    internal interface IHardwareProvider
+    {
+        MemoryInfo GetMemory();
+
+        Task<ProcessorInfo> GetProcessorAsync();
+    }
+}
