@@ -1,0 +1,3 @@
+#!/bin/bash
+# CPU description as JSON, read by HardwareLinuxInfoProvider.
+lscpu -J

@@ -1,0 +1,13 @@
+// One short example per part: dotnet run --project examples -- <part> [arguments]
+var part = args.FirstOrDefault() ?? string.Empty;
+var rest = args.Skip(1).ToArray();
+
+switch (part)
+{
+    case "lanrolia": await Examples.LanroLiaExample.RunAsync(rest); break;
+    case "hardware": await Examples.HardwareExample.RunAsync(rest); break;
+    default:
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware> [arguments]");
+        return 1;
+}
+return 0;
