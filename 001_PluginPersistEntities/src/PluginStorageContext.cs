@@ -95,13 +95,14 @@ namespace PluginPersist.Entities
 
         /// <summary>
         /// Tracked entities are detached first so stale tracked state doesn't point at rows of the
-        /// dropped database; the schema is then rebuilt from the model, not from migrations.
+        /// dropped database; the schema is then rebuilt by the migrations, so a later Migrate finds
+        /// it up to date.
         /// </summary>
         public void ClearExistingDataBase()
         {
             DetachAllEntities();
             base.Database.EnsureDeleted();
-            base.Database.EnsureCreated();
+            base.Database.Migrate();
         }
 
         private void DetachAllEntities()
