@@ -1,7 +1,7 @@
 using MiveRel.Service.Client.Common;
 using MiveRel.Service.Client.Common.Types;
 using swx;
-using swx.swapi;
+using static swx.swapi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,13 +68,13 @@ namespace MiveRel.Service.Client.SWX
                     WaitAutosynch = (int)haDevice.autosyncPriority,
                     DeviceType = haDevice.type.ToString(),
                     EstimatedTime = haDevice.syncTimeEstim.ToString(),
-                    HaNodeType = haDevice.nodeType,
+                    HaNodeType = Enum.Parse<MiverelHaNodeType>(haDevice.nodeType.ToString()),
                     FilePath = haDevice.header,
                     IsHaDevice = true,
                     Storage = haDevice.storage,
                     MaintenanceMode = haDevice.maintenanceMode == HaMnModeStatus.Enabled ? true : false,
                     SyncPriority = GetSyncPriority((int)haDevice.syncTrafficShare, haDevice.nodeType),
-                    FailoverType = haDevice.failoverType
+                    FailoverType = Enum.Parse<MiverelFailoverType>(haDevice.failoverType.ToString())
                 };
 
                 if (miverelDevice.SyncStatus == 2)
@@ -183,7 +183,7 @@ namespace MiveRel.Service.Client.SWX
                             ActiveSession = 0,
                             Initiator = r?.sources?.ElementAtOrDefault(0),
                             Protocol = SessionProtocol.iSCSI,
-                            Status = r.action == AclAction.Allow ? SessionStatus.Allowed : SessionStatus.Denied,
+                            Status = r.action == AclAction.aclAllow ? SessionStatus.Allowed : SessionStatus.Denied,
                             Type = SessionAndACLType.ACL,
                             Targets = r.targets?.ToArray(),
                             Sources = r.sources?.ToArray(),
@@ -204,7 +204,7 @@ namespace MiveRel.Service.Client.SWX
                         {
                             Ip = $"{x.ip.b1}.{x.ip.b2}.{x.ip.b3}.{x.ip.b4}",
                             Port = (int)x.port,
-                            Type = SyncInterfaceType.hb,
+                            Type = SyncInterfaceType.Heartbeat,
                             IsDown = !x.valid,
                             Target = haPartner.target
                         });
@@ -213,7 +213,7 @@ namespace MiveRel.Service.Client.SWX
                         {
                             Ip = $"{x.ip.b1}.{x.ip.b2}.{x.ip.b3}.{x.ip.b4}",
                             Port = (int)x.port,
-                            Type = SyncInterfaceType.sync,
+                            Type = SyncInterfaceType.Synchronization,
                             IsDown = !x.valid,
                             Target = haPartner.target
                         });
@@ -238,7 +238,7 @@ namespace MiveRel.Service.Client.SWX
                                 Name = name,
                                 FailoverType = device.FailoverType,
                                 SyncPriority = device.SyncPriority,
-                                HaNodeType = haPartner.type,
+                                HaNodeType = Enum.Parse<MiverelHaNodeType>(haPartner.type.ToString()),
                                 EstimatedTime = haPartner.syncTimeEstim.ToString(),
                                 DeviceLUN = haPartner.target,
                                 DeviceType = haPartner.storageType,
