@@ -209,7 +209,7 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
         }
 
         [Fact]
-        public void ExpirationDateIsTheDayBeforeTheFirstSpace()
+        public void ExpirationDateIsParsedFromTheDateBeforeTheFirstSpace()
         {
             var convert = typeof(MiveRelSWXClient).GetMethod("ConvertExpirationDate", BindingFlags.NonPublic | BindingFlags.Instance);
             var client = Client(Node(1));
