@@ -8,8 +8,9 @@ switch (part)
     case "hardware": await Examples.HardwareExample.RunAsync(rest); break;
     case "persist": await Examples.PersistExample.RunAsync(rest); break;
     case "models": await Examples.ModelsExample.RunAsync(rest); break;
+    case "storage-service": await Examples.StorageServiceExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service> [arguments]");
         return 1;
 }
 return 0;
