@@ -1,0 +1,6 @@
+namespace AccountProvider;
+
+public interface IHostDataProvider
+{
+    string GetHostName();
+}

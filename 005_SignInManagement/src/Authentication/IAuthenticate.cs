@@ -1,0 +1,8 @@
+using LanroLia.Common.SignInManagement.Dto;
+
+namespace Authentication;
+
+public interface IAuthenticate
+{
+    AuthenticationContext Authenticate(LoginParams loginParams);
+}

@@ -1,0 +1,8 @@
+namespace SignInManagement;
+
+public interface IAuthEntitiesCleaner
+{
+    void Clean();
+
+    Task CleanIfNeedAsync();
+}

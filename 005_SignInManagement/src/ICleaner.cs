@@ -1,0 +1,6 @@
+namespace SignInManagement;
+
+public interface ICleaner
+{
+    void Clean();
+}

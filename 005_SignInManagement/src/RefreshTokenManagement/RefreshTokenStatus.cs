@@ -1,0 +1,9 @@
+namespace RefreshTokenManagement;
+
+public enum RefreshTokenStatus
+{
+    Success,
+    IsUsed,
+    NotFound,
+    Expired
+}

@@ -1,0 +1,6 @@
+namespace UserManagement.DTO;
+
+public interface IUserIdentity
+{
+    string Id { get; }
+}
