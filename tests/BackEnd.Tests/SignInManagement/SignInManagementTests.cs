@@ -237,8 +237,9 @@ namespace BackEnd.Tests.SignIn
             var cleaner = new AuthEntitiesCleaner(sessions, new CountingCleaner(), TimeSpan.FromMilliseconds(10));
 
             cleaner.StartAutoCleaner();
-            while (sessions.Count < 3)
+            for (var i = 0; i < 500 && sessions.Count < 3; i++)
                 await Task.Delay(10);
+            Assert.True(sessions.Count >= 3);
             await cleaner.DisposeAsync();
             var count = sessions.Count;
             await Task.Delay(50);
