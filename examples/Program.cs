@@ -9,8 +9,9 @@ switch (part)
     case "persist": await Examples.PersistExample.RunAsync(rest); break;
     case "models": await Examples.ModelsExample.RunAsync(rest); break;
     case "storage-service": await Examples.StorageServiceExample.RunAsync(rest); break;
+    case "signin": await Examples.SignInExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service|signin> [arguments]");
         return 1;
 }
 return 0;
