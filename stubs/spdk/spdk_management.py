@@ -131,12 +131,13 @@ def nvme_pci_addresses():
 # Service and configuration
 
 def cmd_InitializeService(state, o):
-    state["service"] = {"service_path": arg(o, "service_path", False), "memory_mb": arg(o, "memory_mb", False)}
+    state["service"] = {"running": True, "service_path": arg(o, "service_path", False),
+                        "memory_mb": arg(o, "memory_mb", False)}
     return True
 
 
 def cmd_ReinitializeService(state, o):
-    service = state["service"] or {}
+    service = state["service"] or {"running": True}
     state.clear()
     state.update(empty_state(service))
     return True
