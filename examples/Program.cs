@@ -10,8 +10,9 @@ switch (part)
     case "models": await Examples.ModelsExample.RunAsync(rest); break;
     case "storage-service": await Examples.StorageServiceExample.RunAsync(rest); break;
     case "signin": await Examples.SignInExample.RunAsync(rest); break;
+    case "spdk": await Examples.SpdkExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service|signin> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service|signin|spdk> [arguments]");
         return 1;
 }
 return 0;
