@@ -30,6 +30,8 @@ using VSA.InterfaceProvider.Rest.Api.Models.UserManagement;
 using VSA.InterfaceProvider.Rest.Api.Models.UserManagement.AccessManagement;
 using VSA.InterfaceProvider.Rest.Api.Models.Volumes;
 using LanroLia.RemoteAgent.Remote;
+using Profiles = VSA.InterfaceProvider.Rest.Api.Models.Storage.Pool.Profiles;
+using Task = System.Threading.Tasks.Task;
 
 namespace RemoteNodeClient
 {
@@ -134,7 +136,7 @@ namespace RemoteNodeClient
         /// </summary>
         /// <param name="adapterSettings"></param>
         /// <returns></returns>
-        public void UpdateNodeNetworkAdapterSettings(NodesNetworkAdapterSettings adapterSettings)
+        public void UpdateNodeNetworkAdapterSettings(NetworkAdapterSettingsWithNodeId adapterSettings)
         {
             var endpoint = $"/api/v1/network/adapters";
             _logger.Info($"Send POST request to endpoint '{endpoint}' with body '{Newtonsoft.Json.JsonConvert.SerializeObject(adapterSettings)}'");
@@ -337,7 +339,7 @@ namespace RemoteNodeClient
         /// <summary>
         /// Retrieves the list of profiles that can be created via the physical disks provided in request.
         /// </summary>
-        public Profiles.AvailabilityProfilesInfo GetPoolsProfiles(PhysicalDiskIdentity[] disks)
+        public Profiles.AvailabilityProfilesInfo GetPoolsProfiles(DiskIdentity[] disks)
         {
             string endpoint = $"/api/v1/pools/profiles";
 
@@ -555,11 +557,11 @@ namespace RemoteNodeClient
         /// Get operation system environment information of the host.
         /// </summary>
         /// <returns></returns>
-        public Task<EnvironmentInfo> GetEnvironmentInfo()
+        public Task<EnvironmentVmInfo> GetEnvironmentInfo()
         {
             string endpoint = ("/api/v1");
 
-            return _remoteHostClient.ExecuteGetCommandAsync<EnvironmentInfo>(endpoint, _fastOperationRequestTimeoutMs);
+            return _remoteHostClient.ExecuteGetCommandAsync<EnvironmentVmInfo>(endpoint, _fastOperationRequestTimeoutMs);
         }
 
         /// <summary>

@@ -1,0 +1,18 @@
+using LanroLia.RemoteAgent.Shared.Interfaces;
+
+namespace RemoteNodeClient;
+
+/// <summary>
+/// A partner node's file shares, over the same host client and task tracker as its PartnerNodeClient.
+/// </summary>
+public class PartnerNodeFileSharesClient : IPartnerNodeFileSharesClient
+{
+    private readonly RemoteHostClient _remoteHostClient;
+    private readonly IRemoteTaskTracker _taskTracker;
+
+    public PartnerNodeFileSharesClient(RemoteHostClient remoteHostClient, IRemoteTaskTracker taskTracker)
+    {
+        _remoteHostClient = remoteHostClient;
+        _taskTracker = taskTracker;
+    }
+}
