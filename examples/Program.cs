@@ -6,8 +6,9 @@ switch (part)
 {
     case "lanrolia": await Examples.LanroLiaExample.RunAsync(rest); break;
     case "hardware": await Examples.HardwareExample.RunAsync(rest); break;
+    case "remote-node": await Examples.RemoteNodeExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|remote-node> [arguments]");
         return 1;
 }
 return 0;

@@ -15,6 +15,7 @@
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace PartnerNode;
@@ -22,6 +23,7 @@ namespace PartnerNode;
 public sealed class PartnerNodeServer : IAsyncDisposable
 {
     private const string CertificateSubject = "CN=partner-node stand-in";
+    private static readonly JsonSerializerOptions LogOptions = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     private readonly WebApplication _app;
     private readonly X509Certificate2 _certificate;
@@ -74,7 +76,7 @@ public sealed class PartnerNodeServer : IAsyncDisposable
             path = request.Path.Value + request.QueryString.Value,
             body,
             authorization,
-        });
+        }, LogOptions);
         lock (_logLock)
         {
             File.AppendAllText(Path.Combine(_folder, "requests.log"), line + Environment.NewLine);
