@@ -6,9 +6,10 @@ switch (part)
 {
     case "lanrolia": await Examples.LanroLiaExample.RunAsync(rest); break;
     case "hardware": await Examples.HardwareExample.RunAsync(rest); break;
+    case "models": await Examples.ModelsExample.RunAsync(rest); break;
     case "remote-node": await Examples.RemoteNodeExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|remote-node> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|models|remote-node> [arguments]");
         return 1;
 }
 return 0;
