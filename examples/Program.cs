@@ -11,8 +11,9 @@ switch (part)
     case "storage-service": await Examples.StorageServiceExample.RunAsync(rest); break;
     case "signin": await Examples.SignInExample.RunAsync(rest); break;
     case "spdk": await Examples.SpdkExample.RunAsync(rest); break;
+    case "remote-node": await Examples.RemoteNodeExample.RunAsync(rest); break;
     default:
-        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service|signin|spdk> [arguments]");
+        Console.Error.WriteLine("usage: dotnet run --project examples -- <lanrolia|hardware|persist|models|storage-service|signin|spdk|remote-node> [arguments]");
         return 1;
 }
 return 0;
