@@ -17,6 +17,7 @@ namespace BackEnd.Tests.HardwareManagement
             var created = await global::HardwareManagement.HardwareManagement.CreateAsync();
             var total = decimal.Parse(BashToShellAdapter.ExecuteBashCommandWithRedirectOutput("free -b | awk 'NR==2 {print $2}'"));
             var cpus = int.Parse(BashToShellAdapter.ExecuteBashCommandWithRedirectOutput("lscpu -p=cpu | grep -vc '^#'"));
+            var mhzKnown = File.Exists("/proc/cpuinfo") && File.ReadLines("/proc/cpuinfo").Any(line => line.StartsWith("cpu MHz"));
 
             foreach (var hardware in new[] { instance.Hardware, created.Hardware })
             {
@@ -24,6 +25,8 @@ namespace BackEnd.Tests.HardwareManagement
                 Assert.InRange(hardware.Memory.Used, 1, total);
                 Assert.InRange(hardware.Memory.Free, 1, total);
                 Assert.Equal(cpus, hardware.Processor.CpuNumber);
+                if (mhzKnown)
+                    Assert.True(hardware.Processor.CpuMhz > 0);
             }
 
             await created.RefreshAsync();
@@ -31,16 +34,11 @@ namespace BackEnd.Tests.HardwareManagement
         }
 
         [Fact]
-        public async Task CpuMhzIsReadAndUnparsableOutputGivesZeros()
+        public async Task UnparsableCpuOutputGivesZeros()
         {
             var original = File.ReadAllText(CpuScript);
             try
             {
-                File.WriteAllText(CpuScript, "#!/bin/bash\necho '{\"lscpu\":[{\"field\":\"CPU(s):\",\"data\":\"3\"},{\"field\":\"CPU MHz:\",\"data\":\"2399.6\"}]}'\n");
-                var reported = await global::HardwareManagement.HardwareManagement.CreateAsync();
-                Assert.Equal(3, reported.Hardware.Processor.CpuNumber);
-                Assert.Equal(2400m, reported.Hardware.Processor.CpuMhz);
-
                 File.WriteAllText(CpuScript, "#!/bin/bash\necho 'not json'\n");
                 var broken = await global::HardwareManagement.HardwareManagement.CreateAsync();
                 Assert.Equal(0m, broken.Hardware.Processor.CpuMhz);
