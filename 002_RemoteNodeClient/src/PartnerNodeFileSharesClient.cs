@@ -7,12 +7,7 @@ namespace RemoteNodeClient;
 /// </summary>
 public class PartnerNodeFileSharesClient : IPartnerNodeFileSharesClient
 {
-    private readonly RemoteHostClient _remoteHostClient;
-    private readonly IRemoteTaskTracker _taskTracker;
-
     public PartnerNodeFileSharesClient(RemoteHostClient remoteHostClient, IRemoteTaskTracker taskTracker)
     {
-        _remoteHostClient = remoteHostClient;
-        _taskTracker = taskTracker;
     }
 }

@@ -469,7 +469,7 @@ namespace RemoteNodeClient
             _logger.Info("Throw respose exception: " + response.ErrorMessage);
 
             var exception = RetrieveInnerException(response);
-            if (exception.GetType() == typeof(AuthenticationException))
+            if (exception is AuthenticationException)
             {
                 throw new WrongCredentialsException();
             }

@@ -118,10 +118,12 @@ public class SpdkClient : ISpdkClient
         return (await _provider.GetBDevControllersAsync()).FromJsonNew<BDev[]>();
     }
 
-    public Task GetBDevByNameAsync(string name)
+    public Task<BDev> GetBDevByNameAsync(string name)
     {
-        return _provider.GetBDevByNameAsync(name);
+        return GetBDevAsync(name);
     }
+
+    Task ISpdkClient.GetBDevByNameAsync(string name) => GetBDevByNameAsync(name);
 
     public async Task<FtlCreationResult> CreateFtlAsync(string name, string baseControllerName,
         string cacheControllerName, string coreMask, TimeSpan timeout)

@@ -12,7 +12,5 @@ public interface IRefreshTokenRepository
 
     void DeleteRefreshToken(string uid);
 
-    void UpdateTokenFamily(TokenFamily tokenFamily);
-
     void RemoveTokenFamily(string tokenFamilyId);
 }

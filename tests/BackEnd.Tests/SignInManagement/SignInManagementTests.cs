@@ -264,7 +264,7 @@ namespace BackEnd.Tests.SignIn
                 {
                     Successfully = true,
                     UserContext = new UserContext { Id = "id-" + loginParams.Username, Name = loginParams.Username },
-                    Claims = new[] { new Claim("group", "group-" + loginParams.Username) }
+                    Claims = new ClaimsIdentity(new[] { new Claim("group", "group-" + loginParams.Username) }).Claims.ToArray()
                 };
             }
         }

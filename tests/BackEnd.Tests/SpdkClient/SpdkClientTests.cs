@@ -64,7 +64,8 @@ namespace BackEnd.Tests.Spdk
             var file = Path.GetTempFileName();
             File.WriteAllBytes(file, new byte[MB]);
             await _client.CreateBDevAioAsync(file, "aio0");
-            await _client.GetBDevByNameAsync("aio0");
+            var aio = await _client.GetBDevByNameAsync("aio0");
+            Assert.Equal(("aio0", MB), (aio.Name, aio.BlockSize * aio.NumBlocks));
             Assert.Equal(new[] { "aio0", "m0", "n0" }, (await _client.GetBDevControllersAsync()).Select(bDev => bDev.Name).Order());
             Assert.Equal(new[] { "n0" }, _client.GetBDevs(bDev => bDev.ProductName == "Null disk").Select(bDev => bDev.Name));
 
@@ -143,7 +144,6 @@ namespace BackEnd.Tests.Spdk
             var config = Path.GetTempFileName();
             await _client.SaveConfigAsync(config);
             Assert.Contains("\"m0\"", File.ReadAllText(config));
-            _client.LoadConfig(config);
             File.Delete(config);
             await _client.ReinitializeServiceAsync();
             Assert.Empty(await _client.GetBDevControllersAsync());

@@ -9,7 +9,7 @@ namespace LanroLia.Utils.Serialization
     {
         public static string ToJsonNew(this object value)
         {
-            return JsonConvert.SerializeObject(value);
+            return JsonConvert.SerializeObject(value, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
         }
 
         public static T FromJsonNew<T>(this string json)
