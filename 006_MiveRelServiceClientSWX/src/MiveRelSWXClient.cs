@@ -1621,7 +1621,8 @@ namespace MiveRel.Service.Client.SWX
             {
                 // Identifies a device path (e.g. D:\SWDisk2\OtherDevice\SWDisk2_1.swdsk)
                 // by the first two directories in the path (D:\SWDisk2)
-                var diskName = string.Join("\\", filepath.Split("\\").Take(2));
+                var separator = filepath.Contains('/') ? "/" : "\\";
+                var diskName = string.Join(separator, filepath.Split(separator).Take(2));
                 return diskName;
             }
             catch (Exception e)

@@ -68,13 +68,13 @@ namespace MiveRel.Service.Client.SWX
                     WaitAutosynch = (int)haDevice.autosyncPriority,
                     DeviceType = haDevice.type.ToString(),
                     EstimatedTime = haDevice.syncTimeEstim.ToString(),
-                    HaNodeType = Enum.Parse<MiverelHaNodeType>(haDevice.nodeType.ToString()),
+                    HaNodeType = haDevice.nodeType,
                     FilePath = haDevice.header,
                     IsHaDevice = true,
                     Storage = haDevice.storage,
                     MaintenanceMode = haDevice.maintenanceMode == HaMnModeStatus.Enabled ? true : false,
                     SyncPriority = GetSyncPriority((int)haDevice.syncTrafficShare, haDevice.nodeType),
-                    FailoverType = Enum.Parse<MiverelFailoverType>(haDevice.failoverType.ToString())
+                    FailoverType = haDevice.failoverType
                 };
 
                 if (miverelDevice.SyncStatus == 2)
@@ -238,7 +238,7 @@ namespace MiveRel.Service.Client.SWX
                                 Name = name,
                                 FailoverType = device.FailoverType,
                                 SyncPriority = device.SyncPriority,
-                                HaNodeType = Enum.Parse<MiverelHaNodeType>(haPartner.type.ToString()),
+                                HaNodeType = haPartner.type,
                                 EstimatedTime = haPartner.syncTimeEstim.ToString(),
                                 DeviceLUN = haPartner.target,
                                 DeviceType = haPartner.storageType,

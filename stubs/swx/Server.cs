@@ -3,7 +3,9 @@
  * Server: one session to a storage node. Each node's devices, targets, sessions, HA partners, CHAPs,
  * ACL records and storage pool are kept in memory per node address and shared by every Server opened
  * on that address. Only loopback addresses are served; the first session on an address sets its
- * credentials. Image files are made (sparse) in the given folder. SetLicense always refuses and
+ * credentials. Image files are made (sparse) in the given folder. As the service does, an HA partner
+ * given with its address gets its side made on that node (image, HA device and target; a witness no
+ * image), which removing the partner or the HA device removes again. SetLicense always refuses and
  * License stays null.
  */
 using System.Collections.Concurrent;
@@ -33,18 +35,27 @@ namespace swx
         private readonly Node _node;
         private readonly string _host;
 
-        public Server(string address, string login, string password, uint sendTimeoutMs, uint receiveTimeoutMs)
+        public Server(string address, string login, string password, uint sendTimeoutMs, uint receiveTimeoutMs) : this(address)
+        {
+            if (_node.Login == null)
+            {
+                (_node.Login, _node.Password) = (login, password);
+            }
+            if (_node.Login != login || _node.Password != password)
+            {
+                throw new Exception("Command rejected by the server: wrong login or password.");
+            }
+        }
+
+        // The node at an address, as the service reaches a partner's node.
+        private Server(string address)
         {
             _host = address.Split(':')[0];
             if (_host != "localhost" && !(IPAddress.TryParse(_host, out var ip) && IPAddress.IsLoopback(ip)))
             {
                 throw new Exception($"Connection to {address} timed out: the stand-in serves this machine only.");
             }
-            _node = Nodes.GetOrAdd(address, _ => new Node { Login = login, Password = password });
-            if (_node.Login != login || _node.Password != password)
-            {
-                throw new Exception("Command rejected by the server: wrong login or password.");
-            }
+            _node = Nodes.GetOrAdd(address, _ => new Node());
         }
 
         public void Dispose()
@@ -123,18 +134,7 @@ namespace swx
             ChannelsHaPartner[] connections, HaSettingsSyncJournal journal, HaPartnerParams[] partners, HaSyncType syncType = HaSyncType.None)
         {
             var image = (ImgDevice)GetDevice(storage);
-            var device = new HaDevice
-            {
-                id = NextId("HAImage"), name = "HA" + storage, serialId = image.serialId, type = "HA Image", storage = storage,
-                header = header ?? image.file, logicalSector = image.logicalSector, cacheMode = image.cacheMode, cacheSize = image.cacheSize,
-                nodeType = nodeType, failoverType = failoverType, Size = image.Size
-            };
-            _node.Devices.Add(device);
-            if (FindTarget(target) == null)
-            {
-                _node.Targets.Add(new Target { id = NextId("target"), name = target, alias = storage });
-            }
-            AttachDevice(target, device.name);
+            var device = AddHaDevice(image, "HA" + storage, storage, header ?? image.file, target, storage, nodeType, failoverType);
             foreach (var partner in partners ?? Array.Empty<HaPartnerParams>())
             {
                 AddHaPartner(device.name, connections, journal, partner);
@@ -153,7 +153,71 @@ namespace swx
             {
                 throw new Exception($"'{partner.target}' is already a partner of '{deviceName}'.");
             }
-            var channels = (partner.channels ?? Array.Empty<ChannelsHaPartner>())
+            if (partner.addr != null)
+            {
+                AddPartnerSide(device, connections, partner);
+            }
+            var added = NewPartner(partner.target, partner.type, partner.channels, (uint)device.Partners.Count + 1);
+            added.Address = partner.addr;
+            device.Partners.Add(added);
+            Sessions(device.targetName).Add(partner.target);
+        }
+
+        // The service's part on the partner's node: its image (none for a witness), HA device and target,
+        // with this device's target as its partner.
+        private void AddPartnerSide(HaDevice device, ChannelsHaPartner[] connections, HaPartnerParams partner)
+        {
+            var side = new Server(partner.addr);
+            ImgDevice image = null;
+            if (partner.type != HaNodeType.NeighborDevice)
+            {
+                image = side.CreateImageFileDevice(device.Size, device.storage, partner.location, device.logicalSector, device.cacheMode, device.cacheSize);
+            }
+            var sideDevice = side.AddHaDevice((Device)image ?? device, device.name, image?.name, image?.file, partner.target, GetTarget(device.targetName).alias, partner.type, device.failoverType);
+            sideDevice.serialId = device.serialId;
+            sideDevice.Partners.Add(NewPartner(device.targetName, device.nodeType, connections, 1));
+            side.Sessions(partner.target).Add(device.targetName);
+        }
+
+        // Removes a partner's side from its node, when this node made it and it is still there.
+        private static void RemovePartnerSide(HaPartner partner, bool removeData)
+        {
+            if (partner.Address == null || !Nodes.TryGetValue(partner.Address, out _))
+            {
+                return;
+            }
+            var side = new Server(partner.Address);
+            var target = side.FindTarget(partner.target);
+            if (target != null)
+            {
+                side.RemoveTarget(target.name);
+                foreach (var deviceName in target.devices.Where(name => side._node.Devices.Any(d => d.name == name)))
+                {
+                    side.RemoveDevice(deviceName, removeData);
+                }
+            }
+        }
+
+        private HaDevice AddHaDevice(Device template, string name, string storage, string header, string target, string alias, HaNodeType nodeType, HaFailoverType failoverType)
+        {
+            var device = new HaDevice
+            {
+                id = NextId("HAImage"), name = name, serialId = template.serialId, type = "HA Image", storage = storage,
+                header = header, logicalSector = template.logicalSector, cacheMode = template.cacheMode, cacheSize = template.cacheSize,
+                nodeType = nodeType, failoverType = failoverType, Size = template.Size
+            };
+            _node.Devices.Add(device);
+            if (FindTarget(target) == null)
+            {
+                _node.Targets.Add(new Target { id = NextId("target"), name = target, alias = alias });
+            }
+            AttachDevice(target, device.name);
+            return device;
+        }
+
+        private static HaPartner NewPartner(string target, HaNodeType type, ChannelsHaPartner[] connections, uint priority)
+        {
+            var channels = (connections ?? Array.Empty<ChannelsHaPartner>())
                 .SelectMany(c => (c.channels ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
                 .Select(c => c.Split(':'))
                 .ToArray();
@@ -162,12 +226,11 @@ namespace swx
                 var bytes = IPAddress.Parse(c[0]).GetAddressBytes();
                 return new HaChannelInfo { ip = new IpAddress { b1 = bytes[0], b2 = bytes[1], b3 = bytes[2], b4 = bytes[3] }, port = uint.Parse(c[2]), valid = true };
             }).ToArray();
-            device.Partners.Add(new HaPartner
+            return new HaPartner
             {
-                target = partner.target, type = partner.type, storageType = "HA Image", priority = (uint)device.Partners.Count + 1,
+                target = target, type = type, storageType = "HA Image", priority = priority,
                 syncStatus = HaSyncStatus.NotSynchronized, hbChannels = Channels("heartbeat"), syncChannels = Channels("sync")
-            });
-            Sessions(device.targetName).Add(partner.target);
+            };
         }
 
         public HaPartner[] GetHaPartners(string deviceName)
@@ -180,8 +243,10 @@ namespace swx
             var device = GetHaDevice(deviceName);
             foreach (var target in targets)
             {
-                device.Partners.Remove(GetPartner(device, target));
+                var partner = GetPartner(device, target);
+                device.Partners.Remove(partner);
                 Sessions(device.targetName).Remove(target);
+                RemovePartnerSide(partner, removeData);
             }
         }
 
@@ -244,9 +309,13 @@ namespace swx
             {
                 target.devices = target.devices.Where(d => d != deviceName).ToArray();
             }
-            if (device is HaDevice)
+            if (device is HaDevice haDevice)
             {
-                RemoveDevice(device.storage, removeData);
+                haDevice.Partners.ForEach(partner => RemovePartnerSide(partner, removeData));
+                if (device.storage != null)
+                {
+                    RemoveDevice(device.storage, removeData);
+                }
             }
             else if (removeData)
             {

@@ -14,8 +14,8 @@ namespace swx
 
         public enum CacheMode { none, writeBack, writeThrough }
         public enum SectorSize { _512 = 512, _4096 = 4096 }
-        public enum HaNodeType { PartnerDevice, NeighborDevice, Mirror }
-        public enum HaFailoverType { ForceSingle, NodeMajority }
+        public enum HaNodeType { none, PartnerDevice, NeighborDevice, Mirror }
+        public enum HaFailoverType { none, ForceSingle, NodeMajority }
         public enum HaSyncType { None, Full, FFU, MarkSynchronized, PrimaryTakeover, ReverseFullAll, ReverseFullEmpty }
         public enum HaSyncStatus { Synchronized = 1, Synchronizing = 2, NotSynchronized = 3 }
         public enum HaMnModeStatus { Disabled, Enabled }
@@ -91,6 +91,7 @@ namespace swx
             public HaChannelInfo[] hbChannels, syncChannels;
             internal AuthType AuthType;
             internal string[] AuthNamesAndSecrets;
+            internal string Address;
 
             public bool syncChannel => syncChannels.Any(c => c.valid);
             public bool hbChannel => hbChannels.Any(c => c.valid);

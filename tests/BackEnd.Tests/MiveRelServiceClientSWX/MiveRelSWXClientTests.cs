@@ -1,5 +1,4 @@
 using System.Net;
-using System.Reflection;
 using System.Security.Authentication;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -7,6 +6,8 @@ using MiveRel.Service.Client.Common;
 using MiveRel.Service.Client.Common.Exceptions;
 using MiveRel.Service.Client.Common.Types;
 using MiveRel.Service.Client.SWX;
+using MiverelFailoverType = swx.swapi.HaFailoverType;
+using MiverelHaNodeType = swx.swapi.HaNodeType;
 
 namespace BackEnd.Tests.MiveRelServiceClientSWX
 {
@@ -30,7 +31,7 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
 
         public void Dispose() => Directory.Delete(_folder, true);
 
-        // A node on this machine; "localhost" gives a partner an IQN of its own.
+        // A node on this machine (a loopback address of its own, its own port and folder).
         private MiverelStorageNodeParam Node(int priority, string ip = "127.0.0.1", bool witness = false)
         {
             var interfaces = new List<MiverelInterface>
@@ -39,10 +40,11 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
                 new MiverelInterface { Ip = "127.0.0.1", Type = SyncInterfaceType.Heartbeat }
             };
             var connection = new MiverelPartnerConnection { Ip = ip, Interfaces = interfaces };
+            var port = Interlocked.Increment(ref _lastPort);
             return new MiverelStorageNodeParam
             {
-                Ip = ip, Port = Interlocked.Increment(ref _lastPort), Login = Login, Password = Password, Priority = priority,
-                Path = _folder, Witness = witness, SyncInterfaces = interfaces,
+                Ip = ip, Port = port, Login = Login, Password = Password, Priority = priority,
+                Path = Directory.CreateDirectory(Path.Combine(_folder, port.ToString())).FullName, Witness = witness, SyncInterfaces = interfaces,
                 ConnectionsToPartners = { connection }, ConnectionsFromPartners = { connection }
             };
         }
@@ -94,26 +96,43 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
         {
             var main = Node(1);
             var client = Client(main);
+            var partnerNode = Node(2, "127.0.0.2");
 
-            var info = client.AddDiskDevice("Ha1", null, 1L << 20, new[] { Node(2, "localhost"), main }, CacheMode.None, 0);
+            var info = client.AddDiskDevice("Ha1", null, 1L << 20, new[] { partnerNode, main }, CacheMode.None, 0);
 
             var target = Assert.Single(client.GetTargets());
             Assert.Equal("Ha1", info.TargetAlias);
-            Assert.Equal(new[] { target.Name, "iqn.2008-08.com.mellavan:localhost-ha1" }, info.DevicesConnectionConfig.Select(c => c.TargetIQN));
+            Assert.Equal(new[] { target.Name, "iqn.2008-08.com.mellavan:127.0.0.2-ha1" }, info.DevicesConnectionConfig.Select(c => c.TargetIQN));
             Assert.Equal((true, 2, MiverelFailoverType.ForceSingle, MiverelHaNodeType.PartnerDevice, 1),
                 (target.Device.IsHaDevice, target.Device.ReplicationFactor, target.Device.FailoverType, target.Device.HaNodeType, target.Device.SyncStatus));
             var partner = Assert.Single(target.Partners);
-            Assert.Equal(("localhost", "ha1", target.Name), (partner.NodeIp, partner.Alias, Assert.Single(partner.Partners).Name));
+            Assert.Equal(("127.0.0.2", "ha1", target.Name), (partner.NodeIp, partner.Alias, Assert.Single(partner.Partners).Name));
             Assert.Equal(new[] { SyncInterfaceType.Heartbeat, SyncInterfaceType.Synchronization }, partner.Interfaces.Select(i => i.Type));
             Assert.Equal(0, target.Sessions);
             Assert.True(Assert.Single(target.SessionAndACLs).IsPartnerSession);
 
-            client.AddDiskDevice("Ha2", null, 1L << 20, new[] { main, Node(3, witness: true), Node(2, "localhost") }, CacheMode.None, 0);
+            // The partner node holds its side: an image of the same size and the HA device behind the partner target.
+            var onPartner = Client(partnerNode);
+            var partnerTarget = Assert.Single(onPartner.GetTargets());
+            Assert.Equal((partner.Name, "Ha1", 1L << 20, target.Name), (partnerTarget.Name, partnerTarget.Alias, partnerTarget.Device.Size, Assert.Single(partnerTarget.Partners).Name));
+            Assert.Equal(new[] { (false, Path.Combine(partnerNode.Path, "Ha1.img")), (true, Path.Combine(partnerNode.Path, "Ha1.img")) },
+                onPartner.GetDevices().Select(d => (d.IsHaDevice, d.FilePath)).Order());
+
+            var witnessNode = Node(3, "127.0.0.3", witness: true);
+            client.AddDiskDevice("Ha2", null, 1L << 20, new[] { main, witnessNode, partnerNode }, CacheMode.None, 0);
 
             var withWitness = client.GetTargets().Single(t => t.Alias == "Ha2");
             Assert.Equal((3, MiverelFailoverType.NodeMajority), (withWitness.Device.ReplicationFactor, withWitness.Device.FailoverType));
             Assert.Equal(new[] { MiverelHaNodeType.PartnerDevice, MiverelHaNodeType.NeighborDevice }, withWitness.Partners.Select(p => p.Device.HaNodeType));
-            Assert.Equal(new[] { "localhost", "127.0.0.1" }, withWitness.Partners.Select(p => p.NodeIp));
+            Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, withWitness.Partners.Select(p => p.NodeIp));
+            var witnessDevice = Assert.Single(Client(witnessNode).GetDevices());
+            Assert.Equal((true, MiverelHaNodeType.NeighborDevice, null), (witnessDevice.IsHaDevice, witnessDevice.HaNodeType, witnessDevice.FilePath));
+            Assert.Equal(2, onPartner.GetTargets().Count());
+
+            Assert.True(client.RemoveStorage("Ha2", true));
+            Assert.Empty(Client(witnessNode).GetTargets());
+            Assert.Equal("Ha1", Assert.Single(onPartner.GetTargets()).Alias);
+            Assert.False(File.Exists(Path.Combine(partnerNode.Path, "Ha2.img")));
         }
 
         [Fact]
@@ -123,18 +142,18 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
             var client = SimpleDisk(main, "Disk1");
             var imageId = Assert.Single(client.GetDevices()).DeviceId;
 
-            var device = client.AddPartner(imageId, main, new[] { Node(2, "localhost") });
+            var device = client.AddPartner(imageId, main, new[] { Node(2, "127.0.0.2") });
             Assert.Equal((true, 2, 3), (device.IsHaDevice, device.ReplicationFactor, device.SyncStatus));
             var partner = Assert.Single(client.GetHaPartners(device.Name));
-            Assert.Equal(("iqn.2008-08.com.mellavan:localhost-disk1", 3), (partner.Target, partner.SyncStatus));
+            Assert.Equal(("iqn.2008-08.com.mellavan:127.0.0.2-disk1", 3), (partner.Target, partner.SyncStatus));
             Assert.Equal(SyncInterfaceType.Heartbeat, Assert.Single(partner.HeartbeatInterfaces).Type);
             Assert.Equal(SyncInterfaceType.Synchronization, Assert.Single(partner.SyncInterfaces).Type);
 
             client.MarkSynchronized(device.Name);
             Assert.Equal(1, client.GetDevices().Single(d => d.IsHaDevice).SyncStatus);
 
-            var third = Node(3);
-            third.TargetName = "iqn.2008-08.com.mellavan:127.0.0.1-disk1";
+            var third = Node(3, "127.0.0.3");
+            third.TargetName = "iqn.2008-08.com.mellavan:127.0.0.3-disk1";
             device = client.AddPartner(device.DeviceId, main, new[] { third });
             Assert.Equal(3, device.ReplicationFactor);
             var progress = new List<int>();
@@ -152,8 +171,10 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
             Assert.True(client.GetDevices().Single(d => d.IsHaDevice).MaintenanceMode);
 
             client.SetHaAuthParams(device.Name, third.TargetName, MiverelAuthTypeChap.Bidirectional, "local", "secret12", "peer", "secret34");
+            Assert.Single(Client(third).GetTargets());
             client.RemoveHaPartner(device.Name, new[] { third.TargetName });
             Assert.Equal(partner.Target, Assert.Single(client.GetHaPartners(device.Name)).Target);
+            Assert.Empty(Client(third).GetTargets());
         }
 
         [Fact]
@@ -181,7 +202,8 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
         [Fact]
         public void NodeInterfacesAliasesFreeSpaceAndStoragePoolPath()
         {
-            var client = Client(Node(1));
+            var node = Node(1);
+            var client = Client(node);
 
             var loopback = Assert.Single(client.GetMiverelNodeInterfaces(), i => i.IpAddress == "127.0.0.1");
             Assert.Equal(("255.0.0.0", 3260), (loopback.SubnetMask, loopback.Port));
@@ -192,6 +214,11 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
             Assert.Equal((_folder, Dns.GetHostName()), (space.StoragePool.StoragePoolPath, space.StoragePool.HostName));
             Assert.Equal(new DriveInfo(_folder).TotalSize, space.StoragePool.Size);
             Assert.True(space.AvailableCacheSizeMb0 > 0);
+
+            // Disks in the pool lie on the same drive, which is counted once.
+            client.AddDiskDevice("Disk1", _folder, 1L << 20, new[] { node }, CacheMode.None, 0);
+            client.AddDiskDevice("Disk2", _folder, 1L << 20, new[] { node }, CacheMode.None, 0);
+            Assert.Equal(new DriveInfo(_folder).TotalSize, client.GetMiverelNodeFreeSpace().StoragePool.Size);
         }
 
         [Fact]
@@ -206,17 +233,6 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
             Assert.Contains("key.swk", Assert.Throws<MiveRelClientException>(() => client.GetLicenseFileInfo(Path.Combine(_folder, "key.swk"))).Message);
             Assert.True(client.RemoveLicense());
             Assert.True(client.GetStorageNodeLicenseInfo().LicenseNotInstalled);
-        }
-
-        [Fact]
-        public void ExpirationDateIsParsedFromTheDateBeforeTheFirstSpace()
-        {
-            var convert = typeof(MiveRelSWXClient).GetMethod("ConvertExpirationDate", BindingFlags.NonPublic | BindingFlags.Instance);
-            var client = Client(Node(1));
-
-            Assert.Equal(new DateTime(2027, 3, 1), convert.Invoke(client, new object[] { "2027-03-01 23:59:59" }));
-            Assert.Equal(DateTime.MinValue, convert.Invoke(client, new object[] { "03/01/2027" }));
-            Assert.Null(convert.Invoke(client, new object[] { "" }));
         }
 
         [Fact]

@@ -1,3 +1,7 @@
+// The client's names for the storage service's own HA node and failover types.
+global using MiverelHaNodeType = swx.swapi.HaNodeType;
+global using MiverelFailoverType = swx.swapi.HaFailoverType;
+
 namespace MiveRel.Service.Client.Common.Types
 {
     public enum CacheMode { None, WriteBack, WriteThrough }
@@ -5,10 +9,6 @@ namespace MiveRel.Service.Client.Common.Types
     public enum BlockSize { _512, _4096 }
 
     public enum SyncInterfaceType { Synchronization, Heartbeat }
-
-    public enum MiverelHaNodeType { none, PartnerDevice, NeighborDevice, Mirror }
-
-    public enum MiverelFailoverType { none, ForceSingle, NodeMajority }
 
     /// <summary>
     /// An HA device's share of synchronization traffic: low under 50 %, normal at 50 %, high above.
