@@ -173,8 +173,7 @@ namespace swx
             {
                 image = side.CreateImageFileDevice(device.Size, device.storage, partner.location, device.logicalSector, device.cacheMode, device.cacheSize);
             }
-            var sideDevice = side.AddHaDevice((Device)image ?? device, device.name, image?.name, image?.file, partner.target, GetTarget(device.targetName).alias, partner.type, device.failoverType);
-            sideDevice.serialId = device.serialId;
+            var sideDevice = side.AddHaDevice(device, device.name, image?.name, image?.file, partner.target, GetTarget(device.targetName).alias, partner.type, device.failoverType);
             sideDevice.Partners.Add(NewPartner(device.targetName, device.nodeType, connections, 1));
             side.Sessions(partner.target).Add(device.targetName);
         }
@@ -191,7 +190,7 @@ namespace swx
             if (target != null)
             {
                 side.RemoveTarget(target.name);
-                foreach (var deviceName in target.devices.Where(name => side._node.Devices.Any(d => d.name == name)))
+                foreach (var deviceName in target.devices)
                 {
                     side.RemoveDevice(deviceName, removeData);
                 }
