@@ -27,8 +27,12 @@ namespace PluginPersist.Entities
         public static string GetPluginStorageConnectionString(IConfigurationRoot appConfig)
         {
             var defaultSettings = GetPersistStorageDefaultSettings(appConfig);
-            // No separator is added, so the file name is appended straight to the base directory;
-            // with null settings the path ends at the directory itself.
+            // Without a file name the string stays empty, so PluginStorageEF falls back to its default file.
+            if (string.IsNullOrEmpty(defaultSettings?.PluginDataBaseFileName))
+            {
+                return string.Empty;
+            }
+            // No separator is added, so the file name is appended straight to the base directory.
             var connectionString = "Filename = " + AppDomain.CurrentDomain.BaseDirectory + defaultSettings?.PluginDataBaseFileName;
             return connectionString;
         }

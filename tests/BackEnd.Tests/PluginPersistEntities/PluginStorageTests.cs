@@ -115,13 +115,12 @@ namespace BackEnd.Tests.PluginPersistEntities
         }
 
         [Fact]
-        public void MissingSettingsSectionGivesNoSettingsAndTheBareDirectory()
+        public void MissingSettingsSectionGivesNoSettingsAndNoConnectionString()
         {
             var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>()).Build();
 
             Assert.Null(DefaultPluginStorageSettingsProvider.GetPersistStorageDefaultSettings(config));
-            Assert.Equal("Filename = " + AppDomain.CurrentDomain.BaseDirectory,
-                DefaultPluginStorageSettingsProvider.GetPluginStorageConnectionString(config));
+            Assert.Empty(DefaultPluginStorageSettingsProvider.GetPluginStorageConnectionString(config));
         }
     }
 }
