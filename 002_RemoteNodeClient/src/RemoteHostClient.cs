@@ -469,7 +469,7 @@ namespace RemoteNodeClient
             _logger.Info("Throw respose exception: " + response.ErrorMessage);
 
             var exception = RetrieveInnerException(response);
-            if (exception is AuthenticationException)
+            if (exception is AuthenticationException and not InvalidCredentialException)
             {
                 throw new WrongCredentialsException();
             }

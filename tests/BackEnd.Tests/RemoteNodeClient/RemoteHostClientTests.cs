@@ -1,4 +1,5 @@
 using System.Net;
+using System.Security.Authentication;
 using LanroLia.Common.Response;
 using RemoteNodeClient.Exceptions;
 using VSA.InterfaceProvider.Rest.Api.Models.Appliance;
@@ -51,7 +52,7 @@ namespace BackEnd.Tests.RemoteNodeClient
             Assert.Equal(1, tokens.Refreshes);
 
             node.Answer("GET", "api/v1/forbidden.403", "{}");
-            Assert.Throws<WrongCredentialsException>(() => node.Host().ExecuteGetCommandRaw("/api/v1/forbidden", 5000));
+            Assert.Throws<InvalidCredentialException>(() => node.Host().ExecuteGetCommandRaw("/api/v1/forbidden", 5000));
 
             node.Answer("POST", "api/v1/slow.408", "{}");
             Assert.Throws<TimeoutException>(() => node.Host().ExecutePostCommandRaw("/api/v1/slow", null, 5000));
