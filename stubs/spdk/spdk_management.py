@@ -477,7 +477,7 @@ def cmd_CreateHaDevice(state, o):
         "leader_election": header["leader_election"],
         "local_node": {"id": local["id"], "role": "LEADER", "leader": True, "data_replica": local["data_replica"],
                        "channels": local["channels"], "sync_info": {"syncing": False}, "partners": [],
-                       "client_channels": [], "client_connections": []}})
+                       "client_channels": [], "client_connections": [], "failure": "NO_FAILURE"}})
     return True
 
 

@@ -340,7 +340,7 @@ public class MockSpdkProvider : ISpdkProvider
                                                       "state": "enabled",
                                                       "trid": {
                                                         "trtype": "PCIe",
-                                                        "traddr": "0000:1c:00:0"
+                                                        "traddr": "0000:1c:00.0"
                                                       },
                                                       "cntlid": 0,
                                                       "host": {
@@ -358,7 +358,7 @@ public class MockSpdkProvider : ISpdkProvider
                                                       "state": "enabled",
                                                       "trid": {
                                                         "trtype": "PCIe",
-                                                        "traddr": "0000:14:00:0"
+                                                        "traddr": "0000:14:00.0"
                                                       },
                                                       "cntlid": 0,
                                                       "host": {

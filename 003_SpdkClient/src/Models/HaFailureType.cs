@@ -31,5 +31,7 @@ namespace Spdk.Client.Models
         Syncing,
         [EnumMember(Value = @"LEADER_FAILED_DURING_SYNCING")]
         LeaderFailedDuringSyncing,
+        [EnumMember(Value = @"NO_FAILURE")]
+        NoFailure,
     }
 }

@@ -1,4 +1,5 @@
 using CommandExecutor;
+using Newtonsoft.Json;
 using Spdk.Client;
 using Spdk.Client.Models;
 using Spdk.Client.Models.Enums;
@@ -121,6 +122,7 @@ namespace BackEnd.Tests.Spdk
             Assert.Equal(("m0", uuid), (exported.BDevName, exported.Uuid));
             var listener = Assert.Single(subsystem.Listeners);
             Assert.Equal((TransportTypeEnum.TCP, "127.0.0.1", 4420), (listener.Transport, listener.Ip, listener.Port));
+            Assert.Equal("\"non_optimized\"", JsonConvert.SerializeObject(AnaStateType.NonOptimized));
             Assert.NotNull(await _client.GetListenersAsync(Nqn));
             Assert.Empty(await _client.GetSubsystemControllerAsync(Nqn));
 
@@ -173,7 +175,7 @@ namespace BackEnd.Tests.Spdk
 
             await _client.CreateHaDeviceAsync("ha0", headerPath);
             var device = await _client.GetHaDeviceAsync("ha0");
-            Assert.Equal(NodeRoleType.Leader, device.LocalNode.Role);
+            Assert.Equal((NodeRoleType.Leader, (HaFailureType?)HaFailureType.NoFailure), (device.LocalNode.Role, device.LocalNode.Failure));
             Assert.Equal(new[] { 6021, 6022 }, device.LocalNode.Channels.Select(channel => channel.Socket));
 
             await _client.SetHeartbeatPolicyAsync("ha0");
