@@ -109,14 +109,15 @@ public class CustomPropertyConverter : JsonConverter
         var val = property.GetValue(value);
         if (val == null)
         {
+            writer.WritePropertyName(hasName ? dataMemberName : property.Name);
             serializer.Serialize(writer, null);
             return;
         }
 
         var dict = (System.Collections.Generic.Dictionary<string, string>)val;
 
-        // With a data-member name, the dictionary is written under that name as a JSON object of
-        // its entries.
+        // The dictionary is written as a JSON object of its entries, under its data-member name or,
+        // without one, its property name.
         if (hasName)
         {
             writer.WritePropertyName(dataMemberName ?? string.Empty);
@@ -124,7 +125,8 @@ public class CustomPropertyConverter : JsonConverter
         }
         else
         {
-            writer.WriteStartArray();
+            writer.WritePropertyName(property.Name);
+            writer.WriteStartObject();
 
             foreach (var t in dict)
             {
@@ -157,7 +159,7 @@ public class CustomPropertyConverter : JsonConverter
         // ToUniversalTime leaves a Utc value unchanged but converts Local and Unspecified values
         // from the server's local time zone.
         var dateTime = ((DateTime)val).ToUniversalTime();
-        writer.WritePropertyName(dataMemberName ?? string.Empty);
+        writer.WritePropertyName(string.IsNullOrEmpty(dataMemberName) ? property.Name : dataMemberName);
         var year = dateTime.Year;
         var month = dateTime.Month;
         var day = dateTime.Day;

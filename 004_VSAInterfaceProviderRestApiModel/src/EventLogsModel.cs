@@ -2,8 +2,8 @@
  * Presents an event as a log row and reads every value live from the wrapped EventModel, so later
  * changes to that model show up when the row is written. The attached converter writes only
  * DataMember properties, so EventCode and Security can be used in code but are absent from the
- * JSON. DateStart and DateEnd are properties here, so unlike the event model's fields they are
- * written, as UTC text.
+ * JSON. DateStart and DateEnd are properties here that both give the event's creation time, so
+ * unlike the event model's fields they are written, as UTC text.
  */
 using System;
 using System.Runtime.Serialization;
@@ -92,11 +92,11 @@ public class EventLogsModel : ModelObject
 
     [DataMember(Name = "dateStart")]
     [JsonConverter(typeof(JsonDateTimeConverter))]
-    public DateTime DateStart => _eventModel.DateStart;
+    public DateTime DateStart => _eventModel.CreationTime;
 
     [DataMember(Name = "dateEnd")]
     [JsonConverter(typeof(JsonDateTimeConverter))]
-    public DateTime DateEnd => _eventModel.DateEnd;
+    public DateTime DateEnd => _eventModel.CreationTime;
 
     [DataMember(Name = "hostName")]
     public string? HostName => _eventModel.HostName;
@@ -111,9 +111,5 @@ public class EventLogsModel : ModelObject
     public EventLogsModel(EventModel eventModel) : base(eventModel.Id)
     {
         _eventModel = eventModel;
-        // The chained assignment first sets the wrapped model's DateEnd to its CreationTime, then
-        // sets DateStart to the same value. This changes the passed-in model for everything else
-        // that holds it.
-        _eventModel.DateStart = eventModel.DateEnd = _eventModel.CreationTime;
     }
 }

@@ -111,11 +111,11 @@ public class EventModel : ModelObject
         DateStart = DateEnd;
 
         // The values of valid parameters whose names start with param are joined by single spaces
-        // in list order, so disk and 01 give "disk 01". Aggregate has no seed, so an empty
-        // selection throws InvalidOperationException.
+        // in list order, so disk and 01 give "disk 01"; an empty selection gives an empty name.
         EntityName = string.Join(" ", validParameters
             .Where(p => p.Name.StartsWith("param"))
             .Select(p => p.Value)
+            .DefaultIfEmpty(string.Empty)
             .Aggregate((prev, curr) => $"{prev} {curr}")
         );
 

@@ -10,6 +10,7 @@ using VSA.InterfaceProvider.Rest.Api.Models.Attributes;
 
 namespace VSA.InterfaceProvider.Rest.Api.Models.Storage
 {
+    [DataContract]
     public class ChangeSyncStrategyModel
     {
         /// <summary>
@@ -31,13 +32,13 @@ namespace VSA.InterfaceProvider.Rest.Api.Models.Storage
         public string NodeId { get; set; } = string.Empty;
 
         /// <summary>
-        /// Starts as an empty array, so an omitted nodes member leaves zero entries rather than
-        /// null.
+        /// Starts as an empty array; a request must carry the nodes member.
         /// </summary>
         [DataMember(Name = "nodes", IsRequired = true)]
         public NodeSyncJournalModel[] Nodes { get; set; } = [];
     }
 
+    [DataContract]
     public class NodeSyncJournalModel
     {
         [DataMember(Name = "nodeId", IsRequired = true)]

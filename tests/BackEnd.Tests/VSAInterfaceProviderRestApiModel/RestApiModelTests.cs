@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
 using LanroLia.Common.DTO.Events;
 using LanroLia.Platform.InterfaceProvider.VSAManagement.WebService.Models;
 using Newtonsoft.Json;
@@ -64,6 +65,20 @@ namespace BackEnd.Tests.VSAInterfaceProviderRestApiModel
             var volumeJson = JObject.Parse(JsonConvert.SerializeObject(volume));
             Assert.Equal(5, (long)volumeJson["usableCapacityBytes"]);
             Assert.Equal("raid5", (string)volumeJson["poolType"]);
+
+            var sync = JsonConvert.DeserializeObject<ChangeSyncStrategyModel>("{'id':'disk-1','newType':'disk','nodeId':'n1','nodes':[{'nodeId':'n1'}]}");
+            Assert.Equal(("disk-1", SynchronizationJournalType.Disk), (sync.DiskId, sync.NewType));
+            var register = JsonConvert.DeserializeObject<VirtualVolumeRegisterParams>(
+                "{'volumeName':'lun1','volumeTarget':'t1','nodeId':'n1','partners':[{'volumeTarget':'t2','nodeId':'n2','ip':'127.0.0.2'}]}");
+            Assert.Equal(("lun1", "t1", "t2"), (register.Name, register.Target, register.Partners.Single().Target));
+        }
+
+        [JsonConverter(typeof(CustomPropertyConverter))]
+        private class Labelled
+        {
+            [DataMember] public Dictionary<string, string> Labels { get; set; } = new() { ["rack"] = "r1" };
+            [DataMember(Name = "tags")] public Dictionary<string, string> Tags { get; set; }
+            [DataMember] public DateTime Seen { get; set; } = Created;
         }
 
         [Fact]
@@ -85,7 +100,7 @@ namespace BackEnd.Tests.VSAInterfaceProviderRestApiModel
             Assert.DoesNotContain("dateStart", eventJson);
 
             var logs = JsonConvert.SerializeObject(new EventLogsModel(model));
-            Assert.Equal(Created, model.DateStart);
+            Assert.Equal(default, model.DateStart);
             foreach (var expected in new[]
             {
                 "\"id\":\"e1\"", "\"severity\":\"Warning\"", "\"severityType\":\"Warning\"", "\"source\":\"\"", "\"recordId\":7",
@@ -105,6 +120,7 @@ namespace BackEnd.Tests.VSAInterfaceProviderRestApiModel
                 Assert.Contains(expected, mainInfo);
             }
             Assert.Contains("\"entityName\":\"disk 01\"", JsonConvert.SerializeObject(new EventLogsModel(model)));
+            Assert.Equal("{\"Labels\":{\"rack\":\"r1\"},\"tags\":null,\"Seen\":\"2026-03-04T05:06:07.089Z\"}", JsonConvert.SerializeObject(new Labelled()));
         }
 
         [Fact]

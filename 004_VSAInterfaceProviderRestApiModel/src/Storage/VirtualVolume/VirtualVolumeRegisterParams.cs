@@ -5,8 +5,9 @@ using System.Runtime.Serialization;
 namespace VSA.InterfaceProvider.Rest.Api.Models.Storage.VirtualVolume;
 
 /// <summary>
-/// Registers a volume together with its partners; like the completion reply it has no DataContract.
+/// Registers a volume together with its partners.
 /// </summary>
+[DataContract]
 public class VirtualVolumeRegisterParams
 {
     [DataMember(Name = "volumeName", IsRequired = true)]
@@ -19,7 +20,7 @@ public class VirtualVolumeRegisterParams
     public string NodeId { get; set; } = string.Empty;
 
     /// <summary>
-    /// Starts empty, so a request without partners yields an empty list rather than null.
+    /// Starts empty; a request must carry the partners member.
     /// </summary>
     [DataMember(Name = "partners", IsRequired = true)]
     public List<VirtualVolumePartnerInfo> Partners { get; set; } = new();
@@ -28,6 +29,7 @@ public class VirtualVolumeRegisterParams
 /// <summary>
 /// Where one partner's copy of the volume is reached: its target, node and address.
 /// </summary>
+[DataContract]
 public class VirtualVolumePartnerInfo
 {
     [DataMember(Name = "volumeTarget", IsRequired = true)]
