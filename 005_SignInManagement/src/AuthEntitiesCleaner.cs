@@ -63,7 +63,15 @@ public class AuthEntitiesCleaner : IAsyncDisposable, IAuthEntitiesCleaner
         {
             try
             {
-                Clean();
+                await _cleaningSemaphore.WaitAsync(token).ConfigureAwait(false);
+                try
+                {
+                    Clean();
+                }
+                finally
+                {
+                    _cleaningSemaphore.Release();
+                }
                 await Task.Delay(_cleanInterval, token).ConfigureAwait(false);
             }
             catch (TaskCanceledException)

@@ -262,7 +262,8 @@ internal class SignInManager : ISignInManager, ISessionTerminator
         _logger.Info(
             $"Handle successfully refresh token result. [RefreshTokenUid: {refreshResult.NewRefreshToken.Uid}, SessionUid: {refreshResult.NewRefreshToken.SessionId}]"
         );
-        return new AuthTokens(RenewAccessToken(refreshResult.NewRefreshToken.SessionId),
+        var accessToken = RenewAccessToken(refreshResult.NewRefreshToken.SessionId);
+        return accessToken is null ? null : new AuthTokens(accessToken,
             new LanroLia.Common.SignInManagement.Dto.RefreshToken(refreshResult.NewRefreshToken.Value));
     }
 
