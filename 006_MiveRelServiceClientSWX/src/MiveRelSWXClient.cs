@@ -351,6 +351,7 @@ namespace MiveRel.Service.Client.SWX
                             catch (Exception e1)
                             {
                                 LogErrorMessage(e1, nameof(RemoveStorage) + "." + nameof(miverelServer.RemoveTarget));
+                                throw;
                             }
                             if (device == null)
                             {
@@ -402,6 +403,7 @@ namespace MiveRel.Service.Client.SWX
                 catch (Exception e1)
                 {
                     LogErrorMessage(e1, nameof(RemoveDevice) + " " + nameof(miverelServer.RemoveDevice));
+                    throw;
                 }
                 LogResults("success", startDate, nameof(RemoveDevice));
                 return true;
@@ -813,7 +815,7 @@ namespace MiveRel.Service.Client.SWX
 
                 var rule = server.ACLRecordsIscsi
                     .Where(r => r.id == id)
-                    .FirstOrDefault();
+                    .FirstOrDefault() ?? throw new MiveRelClientException($"ACL record '{id}' not found.");
                 server.UpdateAclRecord(id, AclScope.aclTarget, rule.name, rule.sources, rule.destinations, allow ? AclAction.aclAllow : AclAction.aclDeny, rule.targets);
 
             }

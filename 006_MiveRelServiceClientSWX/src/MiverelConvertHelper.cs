@@ -218,7 +218,7 @@ namespace MiveRel.Service.Client.SWX
                             Target = haPartner.target
                         });
 
-                        var targetInfo = haPartner.target.Split(':')[1].Split('-');
+                        var targetInfo = haPartner.target.Split(':')[1].Split('-', 2);
                         var nodeIp = targetInfo[0];
                         var name = targetInfo[1];
 

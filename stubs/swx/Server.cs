@@ -303,6 +303,10 @@ namespace swx
         public void RemoveDevice(string deviceName, bool removeData)
         {
             var device = GetDevice(deviceName);
+            if (_node.Devices.Any(d => d != device && d.storage == deviceName))
+            {
+                throw new Exception($"Device '{deviceName}' is in use.");
+            }
             _node.Devices.Remove(device);
             foreach (var target in _node.Targets)
             {

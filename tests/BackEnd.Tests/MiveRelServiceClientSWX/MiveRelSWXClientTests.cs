@@ -99,6 +99,7 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
             var partnerNode = Node(2, "127.0.0.2");
 
             var info = client.AddDiskDevice("Ha1", null, 1L << 20, new[] { partnerNode, main }, CacheMode.None, 0);
+            Assert.ThrowsAny<Exception>(() => client.RemoveDevice(client.GetDevices().Single(d => !d.IsHaDevice).Name));
 
             var target = Assert.Single(client.GetTargets());
             Assert.Equal("Ha1", info.TargetAlias);
@@ -119,20 +120,20 @@ namespace BackEnd.Tests.MiveRelServiceClientSWX
                 onPartner.GetDevices().Select(d => (d.IsHaDevice, d.FilePath)).Order());
 
             var witnessNode = Node(3, "127.0.0.3", witness: true);
-            client.AddDiskDevice("Ha2", null, 1L << 20, new[] { main, witnessNode, partnerNode }, CacheMode.None, 0);
+            client.AddDiskDevice("Ha-2-x", null, 1L << 20, new[] { main, witnessNode, partnerNode }, CacheMode.None, 0);
 
-            var withWitness = client.GetTargets().Single(t => t.Alias == "Ha2");
+            var withWitness = client.GetTargets().Single(t => t.Alias == "Ha-2-x");
             Assert.Equal((3, MiverelFailoverType.NodeMajority), (withWitness.Device.ReplicationFactor, withWitness.Device.FailoverType));
             Assert.Equal(new[] { MiverelHaNodeType.PartnerDevice, MiverelHaNodeType.NeighborDevice }, withWitness.Partners.Select(p => p.Device.HaNodeType));
-            Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, withWitness.Partners.Select(p => p.NodeIp));
+            Assert.Equal(new[] { ("127.0.0.2", "ha-2-x"), ("127.0.0.3", "ha-2-x") }, withWitness.Partners.Select(p => (p.NodeIp, p.Alias)));
             var witnessDevice = Assert.Single(Client(witnessNode).GetDevices());
             Assert.Equal((true, MiverelHaNodeType.NeighborDevice, null), (witnessDevice.IsHaDevice, witnessDevice.HaNodeType, witnessDevice.FilePath));
             Assert.Equal(2, onPartner.GetTargets().Count());
 
-            Assert.True(client.RemoveStorage("Ha2", true));
+            Assert.True(client.RemoveStorage("Ha-2-x", true));
             Assert.Empty(Client(witnessNode).GetTargets());
             Assert.Equal("Ha1", Assert.Single(onPartner.GetTargets()).Alias);
-            Assert.False(File.Exists(Path.Combine(partnerNode.Path, "Ha2.img")));
+            Assert.False(File.Exists(Path.Combine(partnerNode.Path, "Ha-2-x.img")));
         }
 
         [Fact]
