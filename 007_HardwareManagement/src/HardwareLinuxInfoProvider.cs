@@ -2,6 +2,7 @@ using NLog;
 using LanroLia.Utils.Linux;
 using LanroLia.Utils.Serialization;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -54,7 +55,7 @@ namespace HardwareManagement
 
                 if (lscpuInfo != null)
                 {
-                    cpuMhz = Math.Round(decimal.Parse(GetValueFromLsCpuInfo(lscpuInfo, "CPU MHz") ?? "0"),
+                    cpuMhz = Math.Round(decimal.Parse(GetValueFromLsCpuInfo(lscpuInfo, "CPU MHz") ?? "0", CultureInfo.InvariantCulture),
                         0);
 
                     cpuNumber = int.Parse(GetValueFromLsCpuInfo(lscpuInfo, "CPU(s)") ?? "0");
