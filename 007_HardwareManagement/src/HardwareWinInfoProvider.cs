@@ -1,4 +1,3 @@
-using HardwareManagement;
 using System.Threading.Tasks;
 
 namespace HardwareManagement

@@ -6,7 +6,7 @@ namespace HardwareManagement
 
         public readonly int CpuNumber;
 
-        public decimal CurrentSpeed => (decimal)CpuNumber * CpuMhz;
+        public decimal CurrentSpeed => CpuNumber * CpuMhz;
 
         public ProcessorInfo(decimal cpuMhz, int cpuNumber)
         {
