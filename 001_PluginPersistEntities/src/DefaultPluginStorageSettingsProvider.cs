@@ -33,8 +33,7 @@ namespace PluginPersist.Entities
                 return string.Empty;
             }
             // No separator is added, so the file name is appended straight to the base directory.
-            var connectionString = "Filename = " + AppDomain.CurrentDomain.BaseDirectory + defaultSettings?.PluginDataBaseFileName;
-            return connectionString;
+            return "Filename = " + AppDomain.CurrentDomain.BaseDirectory + defaultSettings?.PluginDataBaseFileName;
         }
 
         public static PluginStorageEF GetPluginStorage(IConfigurationRoot appConfig)
