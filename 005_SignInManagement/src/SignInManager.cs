@@ -174,15 +174,13 @@ internal class SignInManager : ISignInManager, ISessionTerminator
     {
         _logger.Info($"Access token creation. [Username: {session.User.Name}, SessionId: {session.SessionUid}]");
 
-        var lifeTimeInMinutes = AccessTokenLifeTimeMinutes;
-
         var claims = new TokenClaims
         {
             Username = session.User.Name,
             UserHost = session.User.HostName,
             UserRole = session.User.Role,
             AuthenticationMethod = session.AuthenticationMethod,
-            LifeTimeInMinutes = lifeTimeInMinutes,
+            LifeTimeInMinutes = AccessTokenLifeTimeMinutes,
             SessionId = session.SessionUid
         };
 
