@@ -25,8 +25,8 @@ internal class SessionsCleaner : ICleaner
     public void Clean()
     {
         _logger.Info("Clean sessions.");
-        var users = _sessionsRepository.GetSessions().ToList();
-        var sessions = GetSessionsToRemove(users);
+        var allSessions = _sessionsRepository.GetSessions().ToList();
+        var sessions = GetSessionsToRemove(allSessions);
         sessions.ForEach(p =>
         {
             _logger.Debug($"Remove session with id '{p.SessionUid}'");
