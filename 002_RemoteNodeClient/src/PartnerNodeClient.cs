@@ -393,11 +393,10 @@ namespace RemoteNodeClient
 
         public TaskPlainModel CreateNvmfSimpleVirtualVolume(NvmfVirtualVolumeCreationParams createNvmfVirtualDiskModel)
         {
-            const int MaxTimeout = _defaultTimeoutMs;
             string endpoint = $"/api/v1/virtualDisks/swstandalonenvmf/create";
 
             _logger.Info($"Send POST request to endpoint '{endpoint}' with body '{Newtonsoft.Json.JsonConvert.SerializeObject(createNvmfVirtualDiskModel)}'");
-            var task = _taskTracker.ExecutePostTaskAsync(endpoint, createNvmfVirtualDiskModel, MaxTimeout);
+            var task = _taskTracker.ExecutePostTaskAsync(endpoint, createNvmfVirtualDiskModel, _defaultTimeoutMs);
 
             return task?.GetAwaiter().GetResult();
         }
