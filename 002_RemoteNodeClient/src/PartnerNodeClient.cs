@@ -658,11 +658,11 @@ namespace RemoteNodeClient
         public JoinPartnerToken GetJoinToken(string partnerId)
         {
             string endpoint = $"/api/v1/storage/nodes/joinPartnerToken";
-            var prttnerCredentials = new GetJoinPartnerToken
+            var partnerCredentials = new GetJoinPartnerToken
             {
                 partnerId = partnerId,
             };
-            return _remoteHostClient.ExecutePostCommand<JoinPartnerToken>(endpoint, prttnerCredentials, _fastOperationRequestTimeoutMs);
+            return _remoteHostClient.ExecutePostCommand<JoinPartnerToken>(endpoint, partnerCredentials, _fastOperationRequestTimeoutMs);
         }
 
         public TaskPlainModel AddStorageAppliance(ApplianceCredentials credentials)
