@@ -724,7 +724,7 @@ namespace RemoteNodeClient
             string endpoint = $"/api/v1/virtualDisks/swhanvmf/prepareSpdkEnvironment";
             var task = _taskTracker.ExecutePostTaskAsync(
                 endpoint,
-                60_000);
+                _slowOperationRequestTimeoutMs);
 
             return task;
         }
@@ -733,7 +733,7 @@ namespace RemoteNodeClient
         {
             string endpoint = $"/api/v1/virtualdisks/ha/validateNodes";
 
-            return _remoteHostClient.ExecutePostCommandAsync<VSA.InterfaceProvider.Rest.Api.Models.Storage.ValidateNodesResult>(endpoint, validateConfigParams, 60_000);
+            return _remoteHostClient.ExecutePostCommandAsync<VSA.InterfaceProvider.Rest.Api.Models.Storage.ValidateNodesResult>(endpoint, validateConfigParams, _slowOperationRequestTimeoutMs);
         }
 
         private async Task<TaskPlainModel> WaitAsyncCommand(AsyncOperationResult asyncOperationResult)
