@@ -123,7 +123,7 @@ public class EventModel : ModelObject
             p => p.Name.Equals("entity_type_info")
         )?.Value;
 
-        var entityTypeInfo2 = parameters.FirstOrDefault(
+        var typeInfo = parameters.FirstOrDefault(
             p => p.Name.Equals("type_info")
         )?.Value;
 
@@ -140,9 +140,9 @@ public class EventModel : ModelObject
 
         // type_info is used only while the joined text is still empty, which the branch above
         // rules out; the result then begins with a space.
-        if (entityName != null && entityTypeInfo2 != null && EntityName == "")
+        if (entityName != null && typeInfo != null && EntityName == "")
         {
-            EntityName += $" {entityName} {entityTypeInfo2}";
+            EntityName += $" {entityName} {typeInfo}";
         }
 
         // The first parameter with this name wins. A missing one gives an empty source, and the
