@@ -147,21 +147,16 @@ public class EventModel : ModelObject
 
         // The first parameter with this name wins. A missing one gives an empty source, and the
         // same holds for node name and node id below.
-        var eventSource = parameters.FirstOrDefault(
+        EventSource = parameters.FirstOrDefault(
             p => p.Name.Equals(EventNamedParametersKeys.EventSourceType)
         )?.Value ?? string.Empty;
 
-        EventSource = eventSource;
-
-        var nodeName = parameters.FirstOrDefault(
+        NodeName = parameters.FirstOrDefault(
             (p) => p.Name == EventParametersKeys.NodeName
         )?.Value ?? string.Empty;
 
-        var nodeId = parameters.FirstOrDefault(
+        NodeId = parameters.FirstOrDefault(
             (p) => p.Name == EventParametersKeys.NodeId
         )?.Value ?? string.Empty;
-
-        NodeName = nodeName;
-        NodeId = nodeId;
     }
 }
