@@ -160,17 +160,9 @@ public class CustomPropertyConverter : JsonConverter
         // from the server's local time zone.
         var dateTime = ((DateTime)val).ToUniversalTime();
         writer.WritePropertyName(string.IsNullOrEmpty(dataMemberName) ? property.Name : dataMemberName);
-        var year = dateTime.Year;
-        var month = dateTime.Month;
-        var day = dateTime.Day;
-        var hour = dateTime.Hour;
-        var minute = dateTime.Minute;
-        var second = dateTime.Second;
-        var millisecond = dateTime.Millisecond;
-
         // Each part is zero-padded to a fixed width, so hour 7, minute 3, second 9 and millisecond
         // 5 give 07:03:09.005 followed by Z. Ticks below a millisecond are dropped.
-        var utcTimestamp = $"{year:0000}-{month:00}-{day:00}T{hour:00}:{minute:00}:{second:00}.{millisecond:000}Z";
+        var utcTimestamp = $"{dateTime.Year:0000}-{dateTime.Month:00}-{dateTime.Day:00}T{dateTime.Hour:00}:{dateTime.Minute:00}:{dateTime.Second:00}.{dateTime.Millisecond:000}Z";
 
         serializer.Serialize(writer, utcTimestamp);
     }
