@@ -328,13 +328,13 @@ namespace MiveRel.Service.Client.SWX
                 {
                     _logger.LogDebug($"Remove target {targetAlias} (remove data from disk: {removeDataFromDisk})...");
 
-                    var getTaskMiverelTargets = GetMiverelTargets();
-                    if (!getTaskMiverelTargets.Any(s => s.Alias.Equals(targetAlias)))
+                    var miverelTargets = GetMiverelTargets();
+                    if (!miverelTargets.Any(s => s.Alias.Equals(targetAlias)))
                     {
                         _logger.LogInformation($"{nameof(MiveRelSWXClient)}::{nameof(RemoveStorage)} method failed. Target with name '{targetAlias}' not found");
                         return false;
                     }
-                    foreach (var target in getTaskMiverelTargets)
+                    foreach (var target in miverelTargets)
                     {
                         if (target.Alias.Equals(targetAlias, StringComparison.CurrentCultureIgnoreCase))
                         {
@@ -570,7 +570,7 @@ namespace MiveRel.Service.Client.SWX
                             var res = miverelServer.GetDiskSize(miverelServer.StoragePool);
                             var ramAvailMB = miverelServer.SystemInfo.ramAvailMB;
 
-                            var storagePoolList = new MiverelStoragePool()
+                            var storagePool = new MiverelStoragePool()
                             {
                                 Size = (decimal)(long)res.total,
                                 SizeRemaining = (decimal)(long)res.free,
@@ -580,18 +580,18 @@ namespace MiveRel.Service.Client.SWX
                             };
                             try
                             {
-                                storagePoolList.HostName = miverelServer.HostName;
+                                storagePool.HostName = miverelServer.HostName;
                             }
                             catch (Exception e1)
                             {
                                 _logger.LogError("Get HostName error: '" + e1.Message + "'");
                             }
-                            storagePoolList = GetOtherDisksInfo(miverelServer, storagePoolList);
+                            storagePool = GetOtherDisksInfo(miverelServer, storagePool);
 
                             var result = new NodeSpaceInfo()
                             {
                                 AvailableCacheSizeMb0 = (decimal)ramAvailMB,
-                                StoragePool = storagePoolList
+                                StoragePool = storagePool
                             };
 
                             return result;
