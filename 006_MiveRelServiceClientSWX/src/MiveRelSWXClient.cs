@@ -529,7 +529,7 @@ namespace MiveRel.Service.Client.SWX
 
         public MiverelDeviceInfo AddDiskDevice(string diskName, string path, decimal diskSizeBytes, IEnumerable<MiverelStorageNodeParam> targetStorageNodes, CacheMode cacheMode, decimal cacheSizeMb, BlockSize blockSize = BlockSize._512)
         {
-            decimal cacheSizeBytes = cacheSizeMb * 1024 * 1024;
+            decimal cacheSizeBytes = cacheSizeMb * BytesInMb;
 
             _logger.LogDebug($"Create disk '{diskName}', path: '{path}', Size: {diskSizeBytes}, blockSize: '{blockSize}', " +
                 $"cacheMode: '{cacheMode}', cacheSizeMb: {cacheSizeMb}, partnersCount: {targetStorageNodes.Count()}");
