@@ -572,8 +572,8 @@ namespace MiveRel.Service.Client.SWX
 
                             var storagePool = new MiverelStoragePool()
                             {
-                                Size = (decimal)(long)res.total,
-                                SizeRemaining = (decimal)(long)res.free,
+                                Size = (long)res.total,
+                                SizeRemaining = (long)res.free,
                                 StoragePoolPath = miverelServer.StoragePool,
                                 DefaultDiskSize = (long)res.total,
                                 DefaultDiskSizeRemaining = (long)res.free,
@@ -1377,7 +1377,7 @@ namespace MiveRel.Service.Client.SWX
             var failoverMode = withoutWitness ? HaFailoverType.ForceSingle : HaFailoverType.NodeMajority;
             var iqn = BuildIQN(mainNode.Ip, device.name);
 
-            haDevice = miverelServer.CreateHaDevice(device.name, null, iqn, HaNodeType.PartnerDevice, failoverMode, mainconnections.ToArray(), destinationPattern, (swx.swapi.HaPartnerParams[])allHaPartnersNodes, swx.swapi.HaSyncType.Full);
+            haDevice = miverelServer.CreateHaDevice(device.name, null, iqn, HaNodeType.PartnerDevice, failoverMode, mainconnections.ToArray(), destinationPattern, allHaPartnersNodes, swx.swapi.HaSyncType.Full);
 
             if (!withoutWitness)
             {
@@ -1478,7 +1478,7 @@ namespace MiveRel.Service.Client.SWX
                     break;
             }
 
-            return haChannels.Select(x => (string)$"{x.ip.b1}.{x.ip.b2}.{x.ip.b3}.{x.ip.b4}:{channelType}:{x.port}:1").ToList();
+            return haChannels.Select(x => $"{x.ip.b1}.{x.ip.b2}.{x.ip.b3}.{x.ip.b4}:{channelType}:{x.port}:1").ToList();
         }
 
         private async Task WaitSynchronizedPartners(Server miverelServer, Device haDevice, bool waitUntilSynchronized = false)
