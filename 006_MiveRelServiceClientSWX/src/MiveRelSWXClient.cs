@@ -1155,8 +1155,7 @@ namespace MiveRel.Service.Client.SWX
                 {
                     if (miverelServer != null)
                     {
-                        var response = command(miverelServer);
-                        return response;
+                        return command(miverelServer);
                     }
                     throw new MiveRelClientException("Connection to MiveRel server unknown error.");
                 }

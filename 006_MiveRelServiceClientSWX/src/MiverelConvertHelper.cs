@@ -16,10 +16,9 @@ namespace MiveRel.Service.Client.SWX
 
             if (swxDevice is ImgDevice imageDevice)
             {
-                var devCacheMode = imageDevice.cacheMode;
-                var newMiverelDevice = new MiverelDevice
+                miverelDevice = new MiverelDevice
                 {
-                    CacheMode = devCacheMode.ToString(),
+                    CacheMode = imageDevice.cacheMode.ToString(),
                     CacheSize = imageDevice.cacheSize,
                     DeviceId = imageDevice.id,
                     DeviceType = imageDevice.type.ToString(),
@@ -43,8 +42,6 @@ namespace MiveRel.Service.Client.SWX
                     SyncPriority = MiverelSyncPriority.none,
                     FailoverType = MiverelFailoverType.none
                 };
-
-                miverelDevice = newMiverelDevice;
             }
             else if (swxDevice is HaDevice haDevice)
             {
