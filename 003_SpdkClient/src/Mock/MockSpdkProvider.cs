@@ -749,10 +749,10 @@ NVMe     0000:1c:00.0    8086   0b60   0       uio_pci_generic  -          -
 
     /// <summary>
     /// ftlNames is never enumerated, so a lazily built sequence runs none of its side effects and a
-    /// null one raises nothing; stripSizeKb, including zero or negative values, and missing_name
+    /// null one raises nothing; stripSizeKb, including zero or negative values, and raidLevel
     /// are ignored too.
     /// </summary>
-    public Task<string> CreateRaidAsync(string name, long stripSizeKb, string missing_name, IEnumerable<string> ftlNames) => Task.FromResult(string.Empty);
+    public Task<string> CreateRaidAsync(string name, long stripSizeKb, string raidLevel, IEnumerable<string> ftlNames) => Task.FromResult(string.Empty);
 
     /// <summary>
     /// Deleting csal_raid0 here leaves it, the store on top of it and the logical volume in every
