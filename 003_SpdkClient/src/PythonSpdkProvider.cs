@@ -50,8 +50,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetTransportsAsync()
     {
-        var command = "GetTransports";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetTransports");
     }
 
     public Task<string> SaveConfigAsync(string configPath)
@@ -66,8 +65,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetNvmeDevicesAsync()
     {
-        var command = "GetNvmeDisks";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetNvmeDisks");
     }
 
     public Task<string> AttachNvmeControllerAsync(string controllerName, string nvmeType, string nvmeAddress)
@@ -80,8 +78,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetNvmeControllersAsync()
     {
-        var command = "GetNvmeControllers";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetNvmeControllers");
     }
 
     public Task<string> DetachNvmeControllerAsync(string controllerName)
@@ -91,8 +88,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetBDevControllersAsync()
     {
-        var command = "GetBDevControllers";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetBDevControllers");
     }
 
     public Task<string> GetBDevByNameAsync(string name)
@@ -154,8 +150,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetLVolStoresAsync()
     {
-        var command = "GetLVolStores";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetLVolStores");
     }
 
     public Task<string> CreateLVolAsync(string lvolName, long sizeBytes, string lvStoreName)
@@ -207,8 +202,7 @@ internal class PythonSpdkProvider : ISpdkProvider
 
     public Task<string> GetSubsystemsAsync()
     {
-        var command = "GetSubsystems";
-        return ExecutePythonCommandAsync(command);
+        return ExecutePythonCommandAsync("GetSubsystems");
     }
 
     public Task<string> GetSubsystemControllersAsync(string subsystemNqn)
